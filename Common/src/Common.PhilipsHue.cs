@@ -1,0 +1,12 @@
+namespace Common.PhilipsHue
+{
+	public interface IPhilipsHueManager
+	{
+		string GetActiveGroup();
+	}
+
+	public interface IPhilipsHueStorage
+	{
+		bool DeleteAll();
+	}
+}
