@@ -5,7 +5,6 @@ using Common.Internal;
 using Common.PhilipsHue;
 using Common.ProfileLib;
 using Common.Storage;
-using Common.Storage.Basic;
 using Contract.Common;
 using Contract.LedBrightnessRegionLib;
 using Example;
