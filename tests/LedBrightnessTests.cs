@@ -90,16 +90,26 @@ namespace Tests
 			region = Region();
 			Assert.True(Led(Program.Compose(Path.Combine(_storage, "other"), defaults)).Get(ref region));
 			Assert.Equal((70, 0), (region.Brightness, region.State));
+
+			File.WriteAllText(Path.Combine(defaults, "LedBrightnessRegion.json"), "{");
+			region = Region();
+			Assert.False(Led(Program.Compose(Path.Combine(_storage, "unreadable"), defaults)).Add(ref region));
 		}
 
 		[Fact]
-		public void GetOfResetDeviceOverwritesStoredValueWithDefaults()
+		public void GetOfResetDeviceAndAddOverwriteStoredValueWithDefaults()
 		{
 			_led.Set(Region(40));
 			LedBrightnessRegion reset = Region(40, "reset");
 
 			Assert.True(_led.Get(ref reset));
 			Assert.Equal(100, reset.Brightness);
+			Assert.Equal(100, Stored());
+
+			_led.Set(Region(40));
+			LedBrightnessRegion withoutProfile = Region(40);
+			withoutProfile.Profile = null;
+			Assert.True(_led.Add(ref withoutProfile));
 			Assert.Equal(100, Stored());
 		}
 
@@ -127,6 +137,11 @@ namespace Tests
 			Assert.False(Directory.Exists(_storage));
 
 			Hue.ActiveGroup = "Living room";
+			_led.Set(Region(40));
+			File.WriteAllText(Directory.GetFiles(_storage, "1.json", SearchOption.AllDirectories).Single(), "{");
+			region = Region();
+			Assert.False(_led.Get(ref region));
+
 			JsonStore store = new JsonStore();
 			LedBrightnessPhilipsHueDataResolver withoutProfiles = new LedBrightnessPhilipsHueDataResolver(new ConsoleLogger(), store, store,
 				_container.GetInstance<IUtility>(), new IDataProfileResolver[0], Hue, _container.GetInstance<IApplicationNotication>());

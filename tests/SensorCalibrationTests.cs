@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.DeviceDetection;
 using Common.Internal;
 using Common.IxtelinCentral.Accounts;
@@ -73,6 +75,8 @@ namespace Tests
 		[Fact]
 		public void DeviceAddedWhileSignedInGetsDefaultCalibration()
 		{
+			Directory.CreateDirectory(CalibrationsPath(_mouse));
+			File.WriteAllText(Path.Combine(CalibrationsPath(_mouse), CalibrationV2Info_Pixart.SENSORCAL_PIXART + ".json"), "{");
 			Connect(_container, _mouse, true, PixartCalibration._id);
 			Connect(_container, _other, false, SensorCalibrationV2._id);
 
@@ -115,6 +119,27 @@ namespace Tests
 			((UsbDevices)_container.GetInstance<IDeviceDetection>()).Remove(_mouse);
 
 			Assert.Null(Cached(_container, _mouse));
+		}
+
+		[Fact]
+		public void CallsDuringDeviceAddsAndRemovalsOnAnotherThreadDoNotThrow()
+		{
+			UsbDevices devices = (UsbDevices)_container.GetInstance<IDeviceDetection>();
+			Connect(_container, _mouse, true, SensorCalibrationV2._id);
+			Task plugging = Task.Run(() =>
+			{
+				for (int i = 0; i < 1000; i++)
+				{
+					devices.Remove(_mouse);
+					devices.Add(_mouse);
+				}
+			});
+			while (!plugging.IsCompleted)
+			{
+				Cached(_container, _mouse);
+				Adjustments.SetAdjustmentMode(_mouse, AdjustmentMode.Pro);
+			}
+			plugging.Wait();
 		}
 
 		[Fact]

@@ -94,7 +94,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 			}
 			catch (Exception ex)
 			{
-				_logger.Error(string.Format("{0}: {1}", ex, MethodBase.GetCurrentMethod().Name));
+				_logger.Error(string.Format("{0}: {1}", ex, MethodBase.GetCurrentMethod()?.Name));
 				return false;
 			}
 
@@ -210,7 +210,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 			}
 			catch (Exception ex)
 			{
-				_logger.Error(string.Format("{0}: {1}", MethodBase.GetCurrentMethod().Name, ex));
+				_logger.Error(string.Format("{0}: {1}", MethodBase.GetCurrentMethod()?.Name, ex));
 				return false;
 			}
 
@@ -272,6 +272,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 
 				if (((IFeatureResolver<Profile>)_profile).Get(ref profile))
 				{
+					item = item ?? profile;
 					item.ProfileId = profile.ProfileId;
 					item.Name = profile.Name;
 				}

@@ -62,7 +62,7 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 		private static readonly int REFRESH_THRESHOLD = 5;    // in seconds
 		private ConcurrentDictionary<long, DateTime> _refreshList = new ConcurrentDictionary<long, DateTime>();
 
-		private Dictionary<long, CalibrationV2Info_Pixart> _calibrations;
+		private ConcurrentDictionary<long, CalibrationV2Info_Pixart> _calibrations;
 
 		/// <summary>
 		/// Set to false for a handle when its device is removed.
@@ -78,7 +78,7 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 			_local = local;
 			_manager = manager;
 			_configManager = configManager;
-			_calibrations = new Dictionary<long, CalibrationV2Info_Pixart>();
+			_calibrations = new ConcurrentDictionary<long, CalibrationV2Info_Pixart>();
 			_devices = devices;
 			Id = 0;
 			_sensorChecklist = new ConcurrentDictionary<long, bool>();
@@ -164,7 +164,7 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 			}
 			catch (Exception ex)
 			{
-				_logger.Error(string.Format("{0}: {1}", MethodInfo.GetCurrentMethod().Name, ex));
+				_logger.Error(string.Format("{0}: {1}", MethodInfo.GetCurrentMethod()?.Name, ex));
 				return false;
 			}
 		}
@@ -190,9 +190,9 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 			#region debounce code
 			// The timestamp is only recorded on first sight and never refreshed here, so after the
 			// threshold passes every later call loads; it is cleared on device removal.
-			if (_refreshList.ContainsKey(device.Handle) == true)
+			if (_refreshList.TryGetValue(device.Handle, out DateTime loaded) == true)
 			{
-				if (_refreshList[device.Handle].AddSeconds(REFRESH_THRESHOLD) > DateTime.Now)
+				if (loaded.AddSeconds(REFRESH_THRESHOLD) > DateTime.Now)
 				{
 					_logger.Debug(string.Format("LoadCalibration: still within threshold {0} {1} {2}", device.Product_ID, device.Edition_ID, device.Handle));
 					return;
@@ -244,7 +244,7 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 			}
 			catch (Exception ex)
 			{
-				_logger.Error(string.Format("{0}: {1}", MethodInfo.GetCurrentMethod().Name, ex));
+				_logger.Error(string.Format("{0}: {1}", MethodInfo.GetCurrentMethod()?.Name, ex));
 			}
 		}
 
@@ -258,11 +258,9 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 				if (_calibrations == null)
 					return;
 
-				// This takes _lock while LoadCalibration locks _calibrations itself, so the two do
-				// not exclude each other.
 				lock (_lock)
 				{
-					_calibrations.Remove(device.Handle);
+					_calibrations.TryRemove(device.Handle, out _);
 				}
 
 				DateTime val;
@@ -295,9 +293,8 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 		/// </summary>
 		public bool SetAdjustmentMode(Device device, AdjustmentMode adjustmentMode)
 		{
-			if (_calibrations.ContainsKey(device.Handle))
+			if (_calibrations.TryGetValue(device.Handle, out var calib))
 			{
-				var calib = _calibrations[device.Handle];
 				calib.SensorCalibrationV2.AdjustmentMode = adjustmentMode;
 
 				lock (_lock)
@@ -314,9 +311,8 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 
 		public bool SetStandardAdjustment(Device device, StandardAdjustment standardAdjustment)
 		{
-			if (_calibrations.ContainsKey(device.Handle))
+			if (_calibrations.TryGetValue(device.Handle, out var calib))
 			{
-				var calib = _calibrations[device.Handle];
 				calib.SensorCalibrationV2.StandardAdjustment = standardAdjustment;
 
 				lock (_lock)
@@ -333,9 +329,8 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 
 		public bool SetProAdjustment(Device device, ProAdjustment proAdjustment)
 		{
-			if (_calibrations.ContainsKey(device.Handle))
+			if (_calibrations.TryGetValue(device.Handle, out var calib))
 			{
-				var calib = _calibrations[device.Handle];
 				calib.SensorCalibrationV2.ProAdjustment = proAdjustment;
 
 				lock (_lock)
@@ -358,10 +353,10 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 		/// </summary>
 		public bool Get(ref SensorCalibrationV2 item)
 		{
-			if (_calibrations.ContainsKey(item.Device.Handle) == true)
+			if (_calibrations.TryGetValue(item.Device.Handle, out var calib) == true)
 			{
 				Device d = item.Device;
-				item = _calibrations[item.Device.Handle].SensorCalibrationV2;
+				item = calib.SensorCalibrationV2;
 				item.Device = d;
 
 				return true;
@@ -376,9 +371,8 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 		/// </summary>
 		public bool Set(SensorCalibrationV2 item)
 		{
-			if (_calibrations.ContainsKey(item.Device.Handle) == true)
+			if (_calibrations.TryGetValue(item.Device.Handle, out var calib) == true)
 			{
-				var calib = _calibrations[item.Device.Handle];
 				calib.SensorCalibrationV2.State = item.State;
 				calib.SensorCalibrationV2.AdjustmentMode = item.AdjustmentMode;
 

@@ -20,6 +20,7 @@ namespace Host
 			{
 				return false;
 			}
+			item = item ?? new Profile();
 			item.ProfileId = _active.ProfileId;
 			item.Name = _active.Name;
 			return true;
