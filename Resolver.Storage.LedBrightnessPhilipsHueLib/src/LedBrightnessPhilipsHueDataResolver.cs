@@ -270,7 +270,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 
 				Profile profile = item;
 
-				if (((IFeatureResolver<Profile>)_profile).Get(ref profile))
+				if (_profile.Get(ref profile))
 				{
 					item = item ?? profile;
 					item.ProfileId = profile.ProfileId;

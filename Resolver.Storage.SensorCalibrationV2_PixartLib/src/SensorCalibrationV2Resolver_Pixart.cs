@@ -153,7 +153,6 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 
 				if (_server.Read(path, CalibrationV2Info_Pixart.SENSORCAL_PIXART, ref calib))
 				{
-					Device d = item.Device;
 					item = calib;
 					item.Device = device;
 
@@ -263,9 +262,8 @@ namespace Resolver.Storage.SensorCalibrationV2_PixartLib
 					_calibrations.TryRemove(device.Handle, out _);
 				}
 
-				DateTime val;
 				// A missing entry is only logged; a device that was never loaded has none.
-				if (!_refreshList.TryRemove(device.Handle, out val))
+				if (!_refreshList.TryRemove(device.Handle, out _))
 					_logger.Info(string.Format("Failed to remove: {0} from refresh list.", device.Product_ID));
 
 				if (_sensorChecklist.ContainsKey(device.Handle) == true)
