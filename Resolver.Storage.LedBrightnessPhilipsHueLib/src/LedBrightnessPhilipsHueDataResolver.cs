@@ -30,7 +30,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 																						IServerWriter writer,
                                     ILocalWriter reader,
                                     IUtility util,
-                                    IEnumerable<IDataProfileResolver> profiles,
+                                    IEnumerable<IDataProfileResolver> profileResolvers,
                                     IPhilipsHueManager manager,
                                     IApplicationNotication notification)
     {
@@ -40,7 +40,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
       _util = util;
 			// Only the profile resolver with Id 0 is used; it is null when none is registered, and
 			// Set then refuses to write.
-			_profile = profiles.FirstOrDefault(resolver => resolver.Id == 0);
+			_profileResolver = profileResolvers.FirstOrDefault(resolver => resolver.Id == 0);
       _manager = manager;
       _notification = notification;
 
@@ -225,7 +225,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 			{
 				string group = _manager?.GetActiveGroup();
 				if (item != null && item.Device != null &&
-						!string.IsNullOrEmpty(item.Device.Product_ID.ToString()) && _writer != null && _profile != null && !string.IsNullOrEmpty(group))
+						!string.IsNullOrEmpty(item.Device.Product_ID.ToString()) && _writer != null && _profileResolver != null && !string.IsNullOrEmpty(group))
 				{
 					Profile profile = item.Profile;
 					profile.Device = item.Device;
@@ -263,14 +263,14 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 		{
 			try
 			{
-				if (_profile == null)
+				if (_profileResolver == null)
 				{
 					return false;
 				}
 
 				Profile profile = item;
 
-				if (_profile.Get(ref profile))
+				if (_profileResolver.Get(ref profile))
 				{
 					item = item ?? profile;
 					item.ProfileId = profile.ProfileId;
@@ -318,7 +318,7 @@ namespace Resolver.Storage.LedBrightnessPhilipsHueLib
 		private IServerWriter _writer;
     private ILocalWriter _reader;
     private IUtility _util;
-		private readonly IDataProfileResolver _profile;
+		private readonly IDataProfileResolver _profileResolver;
 		private readonly IPhilipsHueManager _manager;
 		private IApplicationNotication _notification;
 
